@@ -24,6 +24,14 @@ namespace evveNex.CALRAREX
             Match1 = 1 << 1,
         }
         /// <summary>
+        /// Indices of Threshold: the high cut and the low cut.
+        /// </summary>
+        public enum ThresholdType
+        {
+            brightness = 0,
+            brightnessTop = 1,
+        }
+        /// <summary>
         /// Splits a flag combination into its single flags, lowest first. The loop stops once the
         /// flag passes matchType, so Nomatch (0) gives an empty list.
         /// </summary>

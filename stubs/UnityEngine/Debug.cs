@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.Debug of the Unity engine (the host, not rebuilt here): the log goes to
+// standard output.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) => Console.WriteLine(message);
+    }
+}
