@@ -148,9 +148,9 @@ namespace evveNex.CALRAREX
 
         public static float DegreeToXAxis(this Vector2 v)
         {
-            // When x is not positive, 180 is added to get the left half-plane. Example: (-1,-1)
+            // When x is negative, 180 is added to get the left half-plane. Example: (-1,-1)
             // gives 45 + 180 = 225 degrees.
-            var degree = v.x > 0 ? (Math.Atan(v.y / v.x) * 180) / Math.PI : 180 + (Math.Atan(v.y / v.x) * 180) / Math.PI;
+            var degree = v.x >= 0 ? (Math.Atan(v.y / v.x) * 180) / Math.PI : 180 + (Math.Atan(v.y / v.x) * 180) / Math.PI;
             degree = degree < 0 ? 360 + degree : degree;
             return (float)degree;
         }

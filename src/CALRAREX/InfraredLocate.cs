@@ -132,10 +132,10 @@ namespace evveNex.CALRAREX
         /// <summary> The lighter the brightness, the smaller the number. The max = 0, the min = 1 </summary>
         public void SetBrightnessThreshold(float brightnessThreshold)
         {
-            // An out-of-range value leaves the high cut unchanged, but the low cut is still
-            // recomputed from it. For example, 0.5 gives min(e^(0.75-1.8) ≈ 0.35, 0.5) = 0.35.
-            if (brightnessThreshold >= 0 && brightnessThreshold <= 1)
-                Threshold[(int)ThresholdType.brightness] = brightnessThreshold;
+            // An out-of-range value changes neither cut. The low cut is recomputed from the high
+            // one. For example, 0.5 gives min(e^(0.75-1.8) ≈ 0.35, 0.5) = 0.35.
+            if (brightnessThreshold < 0 || brightnessThreshold > 1) return;
+            Threshold[(int)ThresholdType.brightness] = brightnessThreshold;
             Threshold[(int)ThresholdType.brightnessTop] = (float)Math.Min(Math.Exp(1.5 * brightnessThreshold - 1.8), brightnessThreshold);
         }
         public float GetBrightnessThreshold()
@@ -257,8 +257,9 @@ namespace evveNex.CALRAREX
                 ImageDiffRect = Rect.MinMaxRect(from.x, from.y, to.x, to.y);
 
             }
-            // ImageDiffRect keeps its last value, so this fallback runs only until a spot has been
-            // seen once. After that, the old square is reused even when the current spot is lost.
+            else ImageDiffRect = default;
+            // ImageDiffRect holds only the square of this frame's spot, so this fallback runs
+            // whenever the current spot is lost.
             if (ImageDiffRect == default)
             {
                 // 原本的光源消失了 找是否有新的光源
@@ -350,9 +351,8 @@ namespace evveNex.CALRAREX
 
             (int, int) keyStart = ((int)structArea.min.x, (int)structArea.min.y), keyEnd = ((int)structArea.max.x, (int)structArea.max.y);
 
-            // Ordered only by brightness, so two points with equal brightness count as duplicates.
-            // The second one is silently dropped by the set.
-            if (TopSpot == null) TopSpot = new SortedSet<(Vector, float)>(Comparer<(Vector, float)>.Create((x, y) => x.Item2.CompareTo(y.Item2)));
+            // Ordered by brightness, then by position, so points of equal brightness are all kept.
+            if (TopSpot == null) TopSpot = new SortedSet<(Vector, float)>(Comparer<(Vector, float)>.Create((x, y) => (x.Item2, x.Item1.x, x.Item1.y).CompareTo((y.Item2, y.Item1.x, y.Item1.y))));
             TopSpot.Clear();
 
             Parallel.For(keyStart.Item1, keyEnd.Item1, (x) =>

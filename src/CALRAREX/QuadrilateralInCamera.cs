@@ -104,8 +104,8 @@ namespace evveNex.CALRAREX
             float u;
             float v;
 
-            // When a is near zero or negative, the quadratic is treated as linear.
-            if (a < float.Epsilon)
+            // When a is near zero, the quadratic is treated as linear.
+            if (Math.Abs(a) < float.Epsilon)
             {
                 v = -c / b;
             }
