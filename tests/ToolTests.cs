@@ -56,7 +56,7 @@ namespace evveNex.CALRAREX.Tests
 
             // A bright level is scaled to 0.85; an all-black frame has none and gives null.
             var dim = Frames.Draw(224, 224, (x, y) => 0.2f);
-            Assert.Equal(0.85f, dim.calrarexAutoLightSimple(224, 224).GetPixels()[0].r, 1);
+            Assert.InRange(dim.calrarexAutoLightSimple(224, 224).GetPixels()[0].r, 0.85f, 0.875f);
             Assert.Null(Frames.Draw(224, 224).calrarexAutoLightSimple(224, 224));
 
             var rect = new Rect(0, 0, 200, 100);
