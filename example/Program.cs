@@ -30,21 +30,16 @@ namespace evveNex.CALRAREX.Example
             var handler = new o0InfraredCameraHandler(Width, Height);
             var locate = handler.InfraredLocate;
 
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < 9; i++)
             {
-                var centre = new Vector2(40 + 8 * i, 60);
-                var spot = locate.InfraredUpdate(Frame(centre, 5))[0];
-                Console.WriteLine($"frame {i}: disc at {Show(centre)}, CameraLocation {Show(spot.CameraLocation)}, ScreenUV {Show(spot.ScreenUV)}");
-            }
-
-            // The screen seen by the camera, corners A top-left, B top-right, C bottom-left, D bottom-right.
-            handler.ScreenMap.QuadInCamera = new QuadrilateralInCamera(
-                new Vector2(20, 10), new Vector2(140, 15), new Vector2(15, 110), new Vector2(145, 105), new Vector2(Width, Height));
-            handler.ScreenMap.Active = true;
-            Console.WriteLine($"screen calibrated: UVSize {Show(handler.ScreenMap.UVSize)}");
-
-            for (int i = 6; i < 9; i++)
-            {
+                if (i == 6)
+                {
+                    // The screen seen by the camera, corners A top-left, B top-right, C bottom-left, D bottom-right.
+                    handler.ScreenMap.QuadInCamera = new QuadrilateralInCamera(
+                        new Vector2(20, 10), new Vector2(140, 15), new Vector2(15, 110), new Vector2(145, 105), new Vector2(Width, Height));
+                    handler.ScreenMap.Active = true;
+                    Console.WriteLine($"screen calibrated: UVSize {Show(handler.ScreenMap.UVSize)}");
+                }
                 var centre = new Vector2(40 + 8 * i, 60);
                 var spot = locate.InfraredUpdate(Frame(centre, 5))[0];
                 Console.WriteLine($"frame {i}: disc at {Show(centre)}, CameraLocation {Show(spot.CameraLocation)}, ScreenUV {Show(spot.ScreenUV)}");
