@@ -36,6 +36,24 @@ namespace evveNex.CALRAREX.Tests
         }
 
         [Fact]
+        public void KeepsASpotThatIsMissedOftenButNever20FramesInARow()
+        {
+            var locate = new o0InfraredCameraHandler(Width, Height).InfraredLocate;
+            locate.SetUsingCameraImageDifference(false);
+            var spot = Frames.Draw(Width, Height, Frames.Cone(40, 30, 6));
+            var blank = Frames.Draw(Width, Height);
+            // Sixteen frames give the spot its prediction; then every other frame misses it.
+            for (int i = 0; i < 16; i++) locate.InfraredUpdate(spot);
+            for (int i = 0; i < 20; i++)
+            {
+                locate.InfraredUpdate(spot);
+                locate.InfraredUpdate(blank);
+            }
+
+            AssertLocated(locate.InfraredSpotSingle, new Vector2(40, 30), 1);
+        }
+
+        [Fact]
         public void TracksTheLargerSpotAsMatch0AndTheSmallerAsMatch1()
         {
             var locate = new o0InfraredCameraHandler(Width, Height).InfraredLocate;

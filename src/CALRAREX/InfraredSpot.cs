@@ -116,6 +116,7 @@ namespace evveNex.CALRAREX
                 // Several spots can write different keys into the same dictionary. Nothing stops
                 // two spots from claiming the same area.
                 matchedArea[Match] = matchResult;
+                VerifyCount = verifyLimit;
                 return true;
             }
 
