@@ -149,7 +149,7 @@ namespace evveNex.CALRAREX.Tests
                     brightness[handler.CoordToIndex(x, y)] = Vector2.Distance(new Vector2(x, y), new Vector2(40, 30)) <= 4 ? 0.9f : 0.1f + (x * 7 + y * 13) % 10 * 0.001f;
             }
 
-            outlier.DetectRandomHighestPoints2(brightness, new Rect(0, 0, Width, Height));
+            outlier.DetectRandomHighestPoints(brightness, new Rect(0, 0, Width, Height));
             float level = outlier.GetConfidentOutlier();
 
             Assert.True(level >= brightness.Where(b => b < 0.9f).Max(), level.ToString());

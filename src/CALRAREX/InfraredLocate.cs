@@ -102,7 +102,7 @@ namespace evveNex.CALRAREX
         private float[] Threshold = new float[] { 0.7f, 0.4f };
         private bool m_useCameraImageDifference = true;
         private float HighlightLocateSize = 20.0f;
-        private OutlierRemoval OutlierRemover1;
+        private OutlierRemoval OutlierRemover;
         private SortedSet<(Vector, float)> TopSpot;
 
         public InfraredLocate(o0InfraredCameraHandler cameraHandler, ScreenMap screenMap)
@@ -111,7 +111,7 @@ namespace evveNex.CALRAREX
             ScreenMap = screenMap;
             InfraredSpotSettings = cameraHandler.InfraredSpotSettings;
             ScreenPixelCheaker = new PixelChecker();
-            OutlierRemover1 = new OutlierRemoval(cameraHandler);
+            OutlierRemover = new OutlierRemoval(cameraHandler);
             Debug.Log(Lib.n.욜());
         }
         public InfraredLocate(o0InfraredCameraHandler cameraHandler, ScreenMap screenMap, IPixelCheaker screenPixelCheaker)
@@ -121,7 +121,7 @@ namespace evveNex.CALRAREX
             ScreenMap = screenMap;
             InfraredSpotSettings = cameraHandler.InfraredSpotSettings;
             ScreenPixelCheaker = screenPixelCheaker;
-            OutlierRemover1 = new OutlierRemoval(cameraHandler);
+            OutlierRemover = new OutlierRemoval(cameraHandler);
             Debug.Log(Lib.n.욜());
         }
         /// <summary>
@@ -231,16 +231,16 @@ namespace evveNex.CALRAREX
             Rect screenArea = ScreenMap.Active ? ScreenMap.QuadRect : new(0, 0, CameraHandler.CameraWidth, CameraHandler.CameraHeight);
 
             // 為全螢幕檢測隨機點，取最高的幾個光點
-            OutlierRemover1.DetectRandomHighestPoints2(realCameraBrightness, screenArea);
+            OutlierRemover.DetectRandomHighestPoints(realCameraBrightness, screenArea);
             // 微調成離群值
-            float Threshold0 = OutlierRemover1.GetConfidentOutlier();
+            float outlierThreshold = OutlierRemover.GetConfidentOutlier();
 
-            // Swapping the thresholds in place means both cuts equal Threshold0 during this call.
-            // They have to be put back before returning, or later frames would keep the outlier
-            // level.
+            // Swapping the thresholds in place means both cuts equal outlierThreshold during this
+            // call. They have to be put back before returning, or later frames would keep the
+            // outlier level.
             float[] Threshold_buff = Threshold;
             // 紅外光源1 驗證範圍為整個螢幕 強制改成最高
-            Threshold = new float[] { Threshold0, Threshold0 };
+            Threshold = new float[] { outlierThreshold, outlierThreshold };
             // 檢測紅外光源 1
             UpdatePixels(realCameraBrightness, screenArea);
             Threshold = Threshold_buff; // 還原回去
@@ -270,7 +270,7 @@ namespace evveNex.CALRAREX
 
             // 取高分辨率的亮度
             float[] highCameraBrightness = Extension.ToBrightness(realCameraPixels);
-            return UpdatePixels0(highCameraBrightness, ImageDiffRect);
+            return UpdatePixelsFine(highCameraBrightness, ImageDiffRect);
         }
 
         /// <summary> 更新找紅外光源的函式，暗化亮度偏移整個解析度模糊掉非光源。須搭配 realCameraPixels </summary>
@@ -310,7 +310,7 @@ namespace evveNex.CALRAREX
         /// Single-spot search used for the fine pass. At most one area is produced, built from the
         /// brightest points in the rectangle.
         /// </summary>
-        private InfraredSpot[] UpdatePixels0(float[] cameraBrightness, Rect screenArea)
+        private InfraredSpot[] UpdatePixelsFine(float[] cameraBrightness, Rect screenArea)
         {
             //找最亮的點作為紅外線焦點
             List<PixelSpotArea> areas = new List<PixelSpotArea>();

@@ -26,7 +26,7 @@ namespace evveNex.CALRAREX
         /// <summary>
         /// Records the highest brightness in each of SampleCount random windows inside area.
         /// </summary>
-        public void DetectRandomHighestPoints2(float[] brightness, Rect area)
+        public void DetectRandomHighestPoints(float[] brightness, Rect area)
         {
             HighestPoints.Clear();
             (int x, int y) min = ((int)area.min.x, (int)area.min.y), max = ((int)area.max.x, (int)area.max.y);

@@ -80,7 +80,7 @@ namespace InfraredSpotThreshold
             int offset = radious / 2;
             var brightest_min = new Vector2(Math.Max(brightest.Item2.x - offset, 0), Math.Max(brightest.Item2.y - offset, 0));
             var brightest_max = new Vector2(Math.Min(brightest.Item2.x + offset, camera.CameraWidth), Math.Min(brightest.Item2.y + offset, camera.CameraHeight));
-            var box2 = Rect.MinMaxRect(brightest_min.x, brightest_min.y, brightest_max.x, brightest_max.y);
+            var brightestBox = Rect.MinMaxRect(brightest_min.x, brightest_min.y, brightest_max.x, brightest_max.y);
             var secondBrightest = (-1.0f, new Vector2());
             for (int x = start.Item1; x < end.Item1; ++x)
             {
@@ -90,7 +90,7 @@ namespace InfraredSpotThreshold
                     int index = camera.CoordToIndex(x, y);
                     float bright = pixels[index];
                     // Skips pixels near the brightest one, so the same spot is not counted twice.
-                    if(bright < 0.9 && !box2.Contains(pos))
+                    if(bright < 0.9 && !brightestBox.Contains(pos))
                     {
                         if (bright > secondBrightest.Item1)
                             secondBrightest = (bright, pos);
