@@ -25,12 +25,12 @@ namespace evveNex.CALRAREX
         public static Vector2 Project(this Vector2 vector, Vector2 onNormal)
         {
             float dot = Vector2.Dot(vector, onNormal);
-            float sqrMhg = onNormal.sqrMagnitude;
+            float sqrMagnitude = onNormal.sqrMagnitude;
             // A near-zero normal has no direction, so the projection is zero instead of a division
             // blow-up.
-            if (sqrMhg < Mathf.Epsilon)
+            if (sqrMagnitude < Mathf.Epsilon)
                 return Vector2.zero;
-            return dot / sqrMhg * onNormal;
+            return dot / sqrMagnitude * onNormal;
         }
 
         public static float LengthManhattan(this Vector2 v) => Math.Abs(v.x) + Math.Abs(v.y);

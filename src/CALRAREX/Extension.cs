@@ -189,17 +189,17 @@ namespace evveNex.CALRAREX
 
         public static float[] ToBrightnessAndDarken(this Color[] cameraPixels)
         {
-            var binaryPixelSize = new float[cameraPixels.Length];
+            var pixelBrightness = new float[cameraPixels.Length];
 
             Parallel.For(0, cameraPixels.Length, i =>
             {
                 var bit = cameraPixels[i];
-                binaryPixelSize[i] = bit.Brightness();
+                pixelBrightness[i] = bit.Brightness();
             });
-            var maxBrightness = binaryPixelSize.Max();
+            var maxBrightness = pixelBrightness.Max();
             // Dividing the mean by 1.05 lowers the cutoff slightly, so pixels just under the true
             // mean survive.
-            var avgBrightness = binaryPixelSize.Average() / 1.05f;
+            var avgBrightness = pixelBrightness.Average() / 1.05f;
 
             var norm = 1f;
 
@@ -212,29 +212,29 @@ namespace evveNex.CALRAREX
                 norm = Math.Max(maxBrightness, Mathf.Lerp(norm, 0.6f, weight));
             }
 
-            for (var i = 0; i < binaryPixelSize.Length; ++i)
+            for (var i = 0; i < pixelBrightness.Length; ++i)
             {
-                var val = binaryPixelSize[i];
+                var val = pixelBrightness[i];
                 var x = (val - avgBrightness) / (maxBrightness - avgBrightness);
                 // Smoothstep: x in 0..1 is eased, so brightness near the mean fades out and values
                 // near the maximum keep full weight.
                 x = x * x * (3 - 2 * x);
-                binaryPixelSize[i] = binaryPixelSize[i] < avgBrightness ? 0 : val * x / norm;
+                pixelBrightness[i] = pixelBrightness[i] < avgBrightness ? 0 : val * x / norm;
             }
 
-            return binaryPixelSize;
+            return pixelBrightness;
         }
 
         public static float[] ToBrightness(this Color[] cameraPixels)
         {
-            var binaryPixelSize = new float[cameraPixels.Length];
+            var pixelBrightness = new float[cameraPixels.Length];
 
             Parallel.For(0, cameraPixels.Length, i =>
             {
                 var bit = cameraPixels[i];
-                binaryPixelSize[i] = bit.Brightness();
+                pixelBrightness[i] = bit.Brightness();
             });
-            return binaryPixelSize;
+            return pixelBrightness;
         }
 
         public static Texture2D calrarexAutoLightSimple(this Color[] pixel, int width, int height)

@@ -363,9 +363,9 @@ namespace evveNex.CALRAREX
                     // 2d index to 1d index
                     var oneIndex = CameraHandler.CoordToIndex(x, y);
                     // 讀取根據紅外線強度激化的亮度
-                    float threshold = (float)pixel[oneIndex];
+                    float brightness = (float)pixel[oneIndex];
                     // 最小閥值的點 才作為光源來源
-                    if (threshold > Threshold[(int)ThresholdType.brightnessTop])
+                    if (brightness > Threshold[(int)ThresholdType.brightnessTop])
                     {
                         // 光源檢測到的點 原始解析度
                         var screenPoint = ScreenMap.TransformToScreen(unSampleCoord);
@@ -376,12 +376,12 @@ namespace evveNex.CALRAREX
                             {
                                 if (TopSpot.Count < topCount)
                                 {
-                                    TopSpot.Add((screenPoint, threshold));
+                                    TopSpot.Add((screenPoint, brightness));
                                 }
-                                else if (threshold > TopSpot.Min.Item2)
+                                else if (brightness > TopSpot.Min.Item2)
                                 {
                                     TopSpot.Remove(TopSpot.Min);
-                                    TopSpot.Add((screenPoint, threshold));
+                                    TopSpot.Add((screenPoint, brightness));
                                 }
                             }
                         }
@@ -424,7 +424,7 @@ namespace evveNex.CALRAREX
 
             // 在 keyStart 到 keyEnd 範圍內 check pixel 超過閥值的點分出來
             List<Vector> maxPoint = new List<Vector>(200);
-            List<Vector> PointListUU = new List<Vector>(1000);
+            List<Vector> pointList = new List<Vector>(1000);
             Parallel.For(keyStart.Item1, keyEnd.Item1, (x) =>
             {
                 // Each column collects into its own lists and merges them under one lock, so the
@@ -452,33 +452,33 @@ namespace evveNex.CALRAREX
                 lock (maxPoint)
                 {
                     maxPoint.AddRange(yMaxPoint);
-                    PointListUU.AddRange(yPointList);
+                    pointList.AddRange(yPointList);
                 }
             });
             // Points are converted to screen space before the in-screen test, because UVInScreen
             // works on screen coordinates.
             Parallel.For(0, maxPoint.Count, (id) => maxPoint[id] = ScreenMap.TransformToScreen(maxPoint[id]));
-            Parallel.For(0, PointListUU.Count, (id) => PointListUU[id] = ScreenMap.TransformToScreen(PointListUU[id]));
+            Parallel.For(0, pointList.Count, (id) => pointList[id] = ScreenMap.TransformToScreen(pointList[id]));
 
-            List<Vector> PointList = new List<Vector>(maxPoint.Count);
-            List<Vector> maxPointList = new List<Vector>(maxPoint.Count);
+            List<Vector> maxPointInScreen = new List<Vector>(maxPoint.Count);
+            List<Vector> pointListInScreen = new List<Vector>(maxPoint.Count);
             foreach (var point in maxPoint)
             {
-                if (ScreenMap.UVInScreen(point)) PointList.Add(point);
+                if (ScreenMap.UVInScreen(point)) maxPointInScreen.Add(point);
             }
-            foreach (var point in PointListUU)
+            foreach (var point in pointList)
             {
-                if (ScreenMap.UVInScreen(point)) maxPointList.Add(point);
+                if (ScreenMap.UVInScreen(point)) pointListInScreen.Add(point);
             }
-            maxPoint = PointList;
-            PointListUU = maxPointList;
+            maxPoint = maxPointInScreen;
+            pointList = pointListInScreen;
             // Without any bright seed no clusters are formed, even if there are fainter points.
             if (maxPoint.Count > 0)
             {
-                var unActiveSearchGrid = PixelSpotArea.Cluster(maxPoint, PointListUU, ScreenMap.UVInScreen);
+                var clusters = PixelSpotArea.Cluster(maxPoint, pointList, ScreenMap.UVInScreen);
 
-                DebugAreas = unActiveSearchGrid;
-                return unActiveSearchGrid;
+                DebugAreas = clusters;
+                return clusters;
             }
             else
             {

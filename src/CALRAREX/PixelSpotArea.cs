@@ -213,15 +213,15 @@ namespace evveNex.CALRAREX
             // 클러스터 센트로이드를 활용하여 가장 가까운 클러스터에 픽셀 포함
             // radius 만큼 확장하는 코드
 
-            List<(Vector2, float)> vertores = new List<(Vector2, float)>();
+            List<(Vector2, float)> areaIncludeRadius = new List<(Vector2, float)>();
             // Centroids and radii are taken before any brightPoint is added, so the nearest-spot
             // search uses core pixels only.
             foreach (var spot in clusters)
-                vertores.Add((spot.Centroid, spot.Radius));
+                areaIncludeRadius.Add((spot.Centroid, spot.Radius));
 
             foreach (var point in brightPoint)
             {
-                var index = FindNearestSpotAreaIndex(point, vertores);
+                var index = FindNearestSpotAreaIndex(point, areaIncludeRadius);
                 if (index < clusters.Count)
                 {
                     var grid = GetGrid1(point);
