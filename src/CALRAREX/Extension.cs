@@ -193,8 +193,7 @@ namespace evveNex.CALRAREX
 
             Parallel.For(0, cameraPixels.Length, i =>
             {
-                var bit = cameraPixels[i];
-                pixelBrightness[i] = bit.Brightness();
+                pixelBrightness[i] = cameraPixels[i].Brightness();
             });
             var maxBrightness = pixelBrightness.Max();
             // Dividing the mean by 1.05 lowers the cutoff slightly, so pixels just under the true
@@ -231,8 +230,7 @@ namespace evveNex.CALRAREX
 
             Parallel.For(0, cameraPixels.Length, i =>
             {
-                var bit = cameraPixels[i];
-                pixelBrightness[i] = bit.Brightness();
+                pixelBrightness[i] = cameraPixels[i].Brightness();
             });
             return pixelBrightness;
         }

@@ -363,7 +363,7 @@ namespace evveNex.CALRAREX
                     // 2d index to 1d index
                     var oneIndex = CameraHandler.CoordToIndex(x, y);
                     // 讀取根據紅外線強度激化的亮度
-                    float brightness = (float)pixel[oneIndex];
+                    float brightness = pixel[oneIndex];
                     // 最小閥值的點 才作為光源來源
                     if (brightness > Threshold[(int)ThresholdType.brightnessTop])
                     {
@@ -434,19 +434,19 @@ namespace evveNex.CALRAREX
                 for (var y = keyStart.Item2; y < keyEnd.Item2; y++)
                 {
                     int _x = x * SampleFrequency, _y = y * SampleFrequency;
-                    if (!ScreenMap.Active && ScreenPixelCheaker.OutArea2D(new o0.Geometry2D.Float.Vector((float)_x,(float)_y), CameraHandler.CameraSize))
+                    if (!ScreenMap.Active && ScreenPixelCheaker.OutArea2D(new o0.Geometry2D.Float.Vector(_x,_y), CameraHandler.CameraSize))
                     {
                         continue;
                     }
                     var id = CameraHandler.CoordToIndex(_x, _y);
-                    float brightness = (float)pixel[id];
+                    float brightness = pixel[id];
                     if (brightness > Threshold[(int)ThresholdType.brightness])
                     {
-                        yMaxPoint.Add(new Vector((float)_x, (float)_y));
+                        yMaxPoint.Add(new Vector(_x, _y));
                     }
                     else if (brightness > Threshold[(int)ThresholdType.brightnessTop])
                     {
-                        yPointList.Add(new Vector((float)_x, (float)_y));
+                        yPointList.Add(new Vector(_x, _y));
                     }
                 }
                 lock (maxPoint)

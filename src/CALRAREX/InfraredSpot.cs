@@ -85,10 +85,9 @@ namespace evveNex.CALRAREX
 
             PixelSpotArea matchResult = null;
             float minDistance = float.MaxValue;
-            var lastRecord = Predict.Value;
             // The search centre is halfway between the prediction and the oldest area still kept
             // in SpotList.
-            var average = (lastRecord + SpotList.Last().Centroid) / 2;
+            var average = (Predict.Value + SpotList.Last().Centroid) / 2;
             foreach (var area in areas)
             {
                 float newDist = (area.Centroid - average).magnitude;

@@ -22,7 +22,7 @@ namespace evveNex.CALRAREX
         /// </summary>
         public void UpdateThreshold(float data)
         {
-            float sum = RadiusThreshold * history.Count() + data;
+            float sum = RadiusThreshold * history.Count + data;
             // At 100 samples the oldest is dropped, so the mean covers a sliding window.
             if (history.Count >= 100)
             {
@@ -30,7 +30,7 @@ namespace evveNex.CALRAREX
                 history.RemoveAt(0);
             }
             history.Add(data);
-            RadiusThreshold = sum / history.Count();
+            RadiusThreshold = sum / history.Count;
         }
     }
 }

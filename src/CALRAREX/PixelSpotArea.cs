@@ -151,15 +151,11 @@ namespace evveNex.CALRAREX
         }
         public static (int gridX, int gridY) GetGrid0(Vector2 v)
         {
-            int gridX0 = (int)(v.x / gridLength0);
-            int gridY0 = (int)(v.y / gridLength0);
-            return (gridX0, gridY0);
+            return ((int)(v.x / gridLength0), (int)(v.y / gridLength0));
         }
         public static (int gridX, int gridY) GetGrid1(Vector2 v)
         {
-            int gridX0 = (int)(v.x / gridLength1);
-            int gridY0 = (int)(v.y / gridLength1);
-            return (gridX0, gridY0);
+            return ((int)(v.x / gridLength1), (int)(v.y / gridLength1));
         }
 
         /// <summary>

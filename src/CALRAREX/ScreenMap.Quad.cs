@@ -16,8 +16,8 @@ namespace evveNex.CALRAREX
 
             var quad = QuadInCamera.Quad;
             float scaleX = sizeNew.x / QuadInCamera.CameraSize.x, scaleY = sizeNew.y / QuadInCamera.CameraSize.y;
-            var corners = new Vector[4];
-            for (int i = 0; i < 4; i++) corners[i] = new Vector(quad[i].x * scaleX, quad[i].y * scaleY);
+            var corners = new Vector[quad.Count];
+            for (int i = 0; i < quad.Count; i++) corners[i] = new Vector(quad[i].x * scaleX, quad[i].y * scaleY);
             // Set again, so the mapping is recomputed for the new size.
             QuadInCamera = new QuadrilateralInCamera(corners, sizeNew);
             return true;

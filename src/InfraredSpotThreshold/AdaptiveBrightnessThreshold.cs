@@ -48,14 +48,12 @@ namespace InfraredSpotThreshold
         {
             var min = ((int)box.min.x, (int)box.min.y);
             var max = ((int)box.max.x, (int)box.max.y);
-            var start = min;
-            var end = max;
 
             // 영역에서 포화되지 않은 가장 밝은 점을 찾는다.
             var brightest = (-1.0f, new Vector2());
-            for (int x = start.Item1; x < end.Item1; ++x)
+            for (int x = min.Item1; x < max.Item1; ++x)
             {
-                for (int y = start.Item2; y < end.Item2; ++y)
+                for (int y = min.Item2; y < max.Item2; ++y)
                 {
                     int index = camera.CoordToIndex(x, y);
                     float bright = pixels[index];
@@ -82,9 +80,9 @@ namespace InfraredSpotThreshold
             var brightest_max = new Vector2(Math.Min(brightest.Item2.x + offset, camera.CameraWidth), Math.Min(brightest.Item2.y + offset, camera.CameraHeight));
             var brightestBox = Rect.MinMaxRect(brightest_min.x, brightest_min.y, brightest_max.x, brightest_max.y);
             var secondBrightest = (-1.0f, new Vector2());
-            for (int x = start.Item1; x < end.Item1; ++x)
+            for (int x = min.Item1; x < max.Item1; ++x)
             {
-                for (int y = start.Item2; y < end.Item2; ++y)
+                for (int y = min.Item2; y < max.Item2; ++y)
                 {
                     Vector2 pos = new Vector2(x, y);
                     int index = camera.CoordToIndex(x, y);
