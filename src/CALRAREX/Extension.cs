@@ -165,28 +165,6 @@ namespace evveNex.CALRAREX
             return calrarexTexReady;
         }
 
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
         public static float[] ToBrightnessAndDarken(this Color[] cameraPixels)
         {
             var pixelBrightness = new float[cameraPixels.Length];
@@ -202,7 +180,7 @@ namespace evveNex.CALRAREX
 
             var norm = 1f;
 
-            // Only scenes with a mean above 0.18 are dimmed. Example: a mean of 0.68 gives weight
+            // Only scenes with a mean above 0.18 are rescaled. Example: a mean of 0.68 gives weight
             // 1 - 1/1.3 ≈ 0.23, so norm is max(maxBrightness, about 0.91).
             if (avgBrightness > 0.18f)
             {

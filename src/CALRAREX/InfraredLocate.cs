@@ -498,7 +498,7 @@ namespace evveNex.CALRAREX
             int bestIndex = 0;
             float minDist = Vector2.Distance(p, points[0].Item1) - points[0].Item2;
 
-            // 2. 逐一比較剩下的點 (i = 1 開始)
+            // 逐一比較剩下的點 (i = 1 開始)
             for (int i = 1; i < points.Count; i++)
             {
                 float dist = Vector2.Distance(p, points[i].Item1) - points[i].Item2;

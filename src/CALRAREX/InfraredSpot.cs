@@ -85,8 +85,7 @@ namespace evveNex.CALRAREX
 
             PixelSpotArea matchResult = null;
             float minDistance = float.MaxValue;
-            // The search centre is halfway between the prediction and the oldest area still kept
-            // in SpotList.
+            // The search centre is halfway between the prediction and the newest area in SpotList.
             var average = (Predict.Value + SpotList.Last().Centroid) / 2;
             foreach (var area in areas)
             {

@@ -86,10 +86,5 @@ namespace evveNex.CALRAREX
                 return Predict = loc;
             }
         }
-
-
-
-
-
     }
 }
